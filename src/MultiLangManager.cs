@@ -12,6 +12,7 @@ public class MultiLangManager : MonoBehaviour
     public static MultiLangManager Instance { get; private set; }
 
     private void Awake() {
+        Instance = this;
     }
 
     private void Start() {

@@ -8,6 +8,7 @@ public enum SensorType
     dB,
     Lux,
     T,
+    Other = T,
 };
 
 public class SensorData

@@ -105,7 +105,7 @@ public class Util
     public static string[] GetSavedFiles() {
         List<string> lst = new List<string>();
         DirectoryInfo dir = new DirectoryInfo(DataPath);
-        foreach (FileInfo f in dir.GetFiles()) {
+        foreach (System.IO.FileInfo f in dir.GetFiles()) {
             lst.Add(f.Name);
         }
         return lst.ToArray();

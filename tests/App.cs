@@ -1,0 +1,60 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+// The one player all tests share: the host's scene started as `dotnet run` starts it, on folders of its own.
+static class App
+{
+    public static readonly string Root = Path.Combine(Path.GetTempPath(), "datalogger-tests-" + Guid.NewGuid().ToString("N"));
+    public static readonly string Devices = Path.Combine(Root, "devices");
+    public static readonly string StartScreen;
+
+    static App()
+    {
+        Environment.SetEnvironmentVariable("BLE_DEVICES", Devices);
+        Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Root);
+        Environment.SetEnvironmentVariable("UNITY_DATA_PATH", Root);
+        Directory.CreateDirectory(Devices);
+        Scene.build();
+        Player.start();
+        StartScreen = Program.run("show");
+    }
+
+    public static string Data => Util.DataPath;
+
+    // Each command as typed, one frame after each; returns what they print.
+    public static string run(params string[] commands)
+    {
+        return string.Concat(commands.Select(c => { string output = Program.run(c); Player.frame(); return output; }));
+    }
+
+    public static string device(string name, params string[] adv)
+    {
+        string dir = Path.Combine(Devices, name);
+        Directory.CreateDirectory(dir);
+        File.WriteAllLines(Path.Combine(dir, "adv"), adv);
+        return dir;
+    }
+
+    public static void goTo(string screen)
+    {
+        AppManager.Instance.goTo(screen);
+    }
+
+    // Every advertising device listed on DataSourceScreen, nothing picked.
+    public static void scan()
+    {
+        goTo("DataSourceScreen");
+        Player.run(0.5f);
+        run("click Btn_Refresh");
+    }
+
+    public static T find<T>(string name)
+    {
+        return Program.find(name).GetComponent<T>();
+    }
+}
