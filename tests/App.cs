@@ -45,6 +45,13 @@ static class App
         AppManager.Instance.goTo(screen);
     }
 
+    // An advertisement as a device sends it: battery, temperature, IR temperature, sound, light.
+    public static string adv(byte battery, float t, float ir, byte db, int lux)
+    {
+        return Convert.ToBase64String(new[] { battery }.Concat(BitConverter.GetBytes(t)).Concat(BitConverter.GetBytes(ir))
+            .Concat(new[] { db }).Concat(BitConverter.GetBytes(lux).Take(3)).ToArray());
+    }
+
     // Every advertising device listed on DataSourceScreen, nothing picked.
     public static void scan()
     {
