@@ -31,7 +31,7 @@ public class GraphContainer : UIBehaviour
     
     public void onDoubleTap()
     {
-        gameObject.SetActive(GraphScreen.Instance.hideGraph(this));
+        gameObject.SetActive(!GraphScreen.Instance.hideGraph(this));
     }
     
     //// longPressed and heldDown ////
@@ -39,6 +39,15 @@ public class GraphContainer : UIBehaviour
     public void onGraphSplit(bool succeed = false)
     {
         Debug.Log("onGraphSplit");
+        if (!succeed)
+            return;
+        LineGraph[] lineGraphs = graphs.GetComponentsInChildren<LineGraph>(true);
+        for (int i = 1; i < lineGraphs.Length; i++)
+        {
+            GameObject c = Instantiate(GraphScreen.Instance.prefab);
+            c.transform.SetParent(GraphScreen.Instance.itemsParent, false);
+            c.GetComponent<GraphContainer>().initGraph(lineGraphs[i]);
+        }
     }
     
     // confirmed longPress returns whether allows to split graph

@@ -168,6 +168,12 @@ public class GraphScreen : ScreenBase
 
     //-----------------------------------------------------------------------
     public void onGraphMerge(PointerEventData e, GraphContainer b) {
+        GameObject target = e.pointerCurrentRaycast.gameObject;
+        GraphContainer a = target == null ? null : target.GetComponentInParent<GraphContainer>();
+        if (a == null || a == b)
+            return;
+        a.addLineGraph(b.getLineGraph());
+        Destroy(b.gameObject);
     }
 
     //-----------------------------------------------------------------------

@@ -60,6 +60,24 @@ static class App
         run("click Btn_Refresh");
     }
 
+    // Picks every sensor of a new logger and goes to MeterScreen.
+    public static void pickLogger(string name)
+    {
+        device(name, adv(6, 20, 25, 60, 500));
+        scan();
+        Program.find("Devices").GetComponentsInChildren<DataSourceItemBase>().First(d => d.Device.DisplayName == name).GetComponentInChildren<UnityEngine.UI.Toggle>().isOn = true;
+        run(string.Empty, "click Btn_OK");
+    }
+
+    // A saved file of that many samples, half a second apart, as DataManager.saveData writes them.
+    public static string csv(string name, int samples, params string[] columns)
+    {
+        DateTime t0 = new DateTime(2026, 1, 2, 3, 4, 5);
+        File.WriteAllLines(Path.Combine(Data, name), new[] { "Time," + string.Join(",", columns) }
+            .Concat(Enumerable.Range(0, samples).Select(i => t0.AddSeconds(i * 0.5).ToString("yyyy/MM/dd HH:mm:ss.fff") + string.Concat(columns.Select(c => "," + (20 + i % 7))))));
+        return name;
+    }
+
     public static T find<T>(string name)
     {
         return Program.find(name).GetComponent<T>();
