@@ -108,7 +108,8 @@ public static class Extensions
     }
     public static float valuefactorFromString(this SensorType t, string str)
     {
-        return Value2Factor(t, float.Parse(str));
+        // saving writes bright light as e.g. "12.3k"
+        return Value2Factor(t, str.EndsWith("k") ? float.Parse(str.TrimEnd('k')) * 1000 : float.Parse(str));
     }
 
     public static bool isHex(this string str)

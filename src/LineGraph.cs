@@ -183,8 +183,8 @@ public class LineGraph : UIBehaviour
         }
         
         List<float> vals = new List<float>();
-        float ii = intervals[i-2];
-        float ii2 = intervals[i-1];
+        float ii = intervals[i-2 < 0 ? 0 : i-2];
+        float ii2 = intervals[i-1 < 0 ? 0 : i-1];
         float t0 = (float)Math.Floor(padMid/ii)*ii;
         while(t0 <= padEnd)
         {
