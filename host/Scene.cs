@@ -178,7 +178,7 @@ public static class Scene
             button("Start", go, null, string.Empty);
             button("End", go, null, string.Empty);
             buttons(go, "Cancel", "OK");
-            add<InputField>("Interval", go);
+            add<InputField>("Interval", go).interactable = false;
             add<Dropdown>("Unit", go);
             go.GetComponent<DeviceListDialog>().container = obj("Devices", go).transform;
             return go;
