@@ -31,8 +31,7 @@ public class AppManager : MonoBehaviour
     }
 
     public void goBack() {
-        if (history.Count > 0)
-            show(history.Pop());
+        show(history.Pop());
     }
 
     private void show(ScreenBase screen) {

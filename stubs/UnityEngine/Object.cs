@@ -162,7 +162,7 @@ namespace UnityEngine
         internal List<Transform> children = new List<Transform>();
         private Transform _parent;
 
-        public Transform parent { get => _parent; set => SetParent(value); }
+        public Transform parent => _parent;
         public int childCount => children.Count;
         public Vector3 eulerAngles { get; set; }
         public Vector3 localScale { get; set; } = new Vector3(1, 1, 1);
