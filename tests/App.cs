@@ -60,13 +60,20 @@ static class App
         run("click Btn_Refresh");
     }
 
-    // Picks every sensor of a new logger and goes to MeterScreen.
-    public static void pickLogger(string name)
+    // The device's item on DataSourceScreen.
+    public static DataSourceItemBase item(string name)
     {
-        device(name, adv(6, 20, 25, 60, 500));
+        return Program.find("Devices").GetComponentsInChildren<DataSourceItemBase>().First(d => d.Device.DisplayName == name);
+    }
+
+    // Picks every sensor of a new logger and goes to MeterScreen.
+    public static string pickLogger(string name, int lux = 500)
+    {
+        string dir = device(name, adv(6, 21.5f, 25, 60, lux));
         scan();
-        Program.find("Devices").GetComponentsInChildren<DataSourceItemBase>().First(d => d.Device.DisplayName == name).GetComponentInChildren<UnityEngine.UI.Toggle>().isOn = true;
+        item(name).GetComponentInChildren<UnityEngine.UI.Toggle>().isOn = true;
         run(string.Empty, "click Btn_OK");
+        return dir;
     }
 
     // A saved file of that many samples, half a second apart, as DataManager.saveData writes them.

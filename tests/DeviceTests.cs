@@ -7,11 +7,6 @@ using Xunit;
 
 public class DeviceTests
 {
-    static DataSourceItemBase item(string name)
-    {
-        return Program.find("Devices").GetComponentsInChildren<DataSourceItemBase>().First(d => d.Device.DisplayName == name);
-    }
-
     [Fact]
     public void ScanListsLoggersAndProbesStrongestFirstUntilTheyStop()
     {
@@ -38,8 +33,8 @@ public class DeviceTests
         App.device("DL-MainPick", App.adv(5, 20, 20, 60, 100));
         App.device("DL-NTC_Pick", App.adv(5, 20, 20, 60, 100));
         App.scan();
-        Toggle[] logger = item("DL-MainPick").GetComponentsInChildren<Toggle>(true);
-        Toggle probe = item("DL-NTC_Pick").GetComponentInChildren<Toggle>();
+        Toggle[] logger = App.item("DL-MainPick").GetComponentsInChildren<Toggle>(true);
+        Toggle probe = App.item("DL-NTC_Pick").GetComponentInChildren<Toggle>();
         Assert.Contains("Btn_OK [button] disabled", App.run("show"));
 
         probe.isOn = true;
@@ -68,16 +63,12 @@ public class DeviceTests
     [Fact]
     public void MetersFollowAdvertisementsAndTheirSettings()
     {
-        string dir = App.device("DL-MainMeter", App.adv(5, 21.5f, 30, 70, 12345));
-        App.scan();
-        item("DL-MainMeter").GetComponentInChildren<Toggle>().isOn = true;
-        Player.frame();
-        App.run("click Btn_OK");
-        Assert.Equal(new[] { "21.5", "30.0", "70", "12.3k" }, Program.find("Meters").GetComponentsInChildren<MeterListItem>().Select(m => m.GetComponentsInChildren<Text>()[1].text));
+        string dir = App.pickLogger("DL-MainMeter", 12345);
+        Assert.Equal(new[] { "21.5", "25.0", "60", "12.3k" }, Program.find("Meters").GetComponentsInChildren<MeterListItem>().Select(m => m.GetComponentsInChildren<Text>()[1].text));
         Assert.Contains("Header \"DL-MainMeter - Ambient temperature (°C)\"", App.run("show"));
         float needle = Program.find("Needle").transform.eulerAngles.z;
 
-        File.WriteAllText(Path.Combine(dir, "adv"), App.adv(5, 40, 30, 70, 12345));
+        File.WriteAllText(Path.Combine(dir, "adv"), App.adv(6, 40, 25, 60, 12345));
         Player.run(0.5f);
         Assert.Equal("40.0", App.find<Text>("Reading").text);
         Assert.NotEqual(needle, Program.find("Needle").transform.eulerAngles.z);

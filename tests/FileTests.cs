@@ -9,10 +9,8 @@ public class FileTests
     // Plots a logger's four sensors for a moment, with a snapshot.
     static void plot(string name, int lux)
     {
-        App.device(name, App.adv(6, 21.5f, 25, 60, lux));
-        App.scan();
-        Program.find("Devices").GetComponentsInChildren<DataSourceItemBase>().First(d => d.Device.DisplayName == name).GetComponentInChildren<Toggle>().isOn = true;
-        App.run(string.Empty, "click Btn_OK", "click Btn_Graph");
+        App.pickLogger(name, lux);
+        App.run("click Btn_Graph");
         DataManager.Instance.Interval = 0.1f;
         App.run("click Btn_StartStop");
         UnityEngine.Player.run(0.35f);

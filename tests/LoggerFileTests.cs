@@ -11,7 +11,7 @@ public class LoggerFileTests
         File.WriteAllText(Path.Combine(dir, "20251231235958.txt"), "2025/12/31 23:59:58 21.5 22.0 61 15000\n2025/12/31 23:59:59 21.6 22.1 62 1300\n");
         File.WriteAllText(Path.Combine(dir, "20250102030405.txt"), "2025/01/02 03:04:05 30.5\n2025/01/02 03:04:06 31.0\n");
         App.scan();
-        Program.find("Devices").GetComponentsInChildren<DataSourceItemBase>().First(d => d.Device.DisplayName == name).btnData.onClick.Invoke();
+        App.item(name).btnData.onClick.Invoke();
         Assert.Contains("LoadingDialog", App.run("show"));
         Player.run(0.2f);
         return dir;
