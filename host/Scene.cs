@@ -107,9 +107,11 @@ public static class Scene
             toggle("HideMeter", go, b => dialog.triggerMeters());
             toggle("HideReading", go);
             GameObject styles = obj("Styles", go);
+            ToggleGroup group = styles.AddComponent<ToggleGroup>();
             for (int i = 0; i < 6; i++)
             {
                 Toggle style = toggle("Style" + i, styles);
+                style.group = group;
                 for (int k = 0; k < 4; k++)
                     add<Image>("Image", style.gameObject);
             }

@@ -252,7 +252,7 @@ public class DataManager : MonoBehaviour
         LoadingDialog.Hide(null);
         GraphScreen.Instance.clearGraphs();
         if (!AppManager.Instance.goTo("GraphScreen"))
-            GraphScreen.Instance.addGraphs();
+            GraphScreen.Instance.show();
     }
 
     private void readDataStream(StreamReader stream, string label = "")

@@ -83,6 +83,7 @@ public class GraphScreen : ScreenBase
             }
         };
         DataManager.onDataSourceChanged += () => {
+            clearGraphs();
         };
         DataManager.onSnapshotTaken += () => {
             foreach (LineGraph g in GetComponentsInChildren<LineGraph>())
@@ -91,7 +92,7 @@ public class GraphScreen : ScreenBase
         DataManager.onPlotStateChanged += (bool b) => {
             if (b) {
                 resetGraphs();
-                isFillingGraph = true;
+                isFillingGraph = scrollToEnd = true;
             }
             buttons["Btn_StartStop"].colors = startStopColor[b ? 1 : 0];
             buttons["Btn_Snap"].interactable = b;

@@ -73,7 +73,7 @@ public class DeviceTests
         Assert.Equal("40.0", App.find<Text>("Reading").text);
         Assert.NotEqual(needle, Program.find("Needle").transform.eulerAngles.z);
 
-        App.run("click Btn_Header", "toggle Style0", "toggle Style3", "toggle HideReading", "click OK");
+        App.run("click Btn_Header", "toggle Style3", "toggle HideReading", "click OK");
         Assert.Equal("meter3", App.find<Image>("Meter").sprite.name);
         Assert.Equal(3, Program.find("Meters").GetComponentsInChildren<Text>().Count(t => t.name == "Reading"));
         App.run("click Btn_Header", "toggle Style3", "toggle Style5", "toggle HideReading", "click Cancel");

@@ -9,6 +9,7 @@ public class GraphTests
     static LineGraph[] lineGraphs => Program.find("GraphScreen").GetComponentsInChildren<LineGraph>();
     static WMG_Series series(LineGraph g, int i = 0) => g.GetComponentsInChildren<WMG_Series>()[i];
     static WMG_Axis_Graph axes(LineGraph g) => g.GetComponent<WMG_Axis_Graph>();
+    static readonly string[] drag = { "down GraphContainer 0 500 200", "move 0 400 200", "move 0 200 200", "wait 0.3", "up 0", "wait 0.3" };
 
     static void import(int samples)
     {
@@ -22,7 +23,6 @@ public class GraphTests
     public void PlotsEverySensorAndScrollsAfterTwentyOnePoints()
     {
         import(30);
-        GraphScreen.Instance.onGraphPan(-1); // back at the end, the view follows new points
         App.pickLogger("DL-MainPlot");
         App.run("click Btn_Graph");
         DataManager.Instance.Interval = 0.25f;
@@ -49,6 +49,36 @@ public class GraphTests
         Assert.True(axes(lineGraphs[0]).yAxis.AxisMinValue > 0.3f);
         App.run("click Btn_Fit");
         Assert.True(axes(lineGraphs[0]).yAxis.AxisMinValue < 0);
+    }
+
+    [Fact]
+    public void PlotsAgainWithFewerSensorsAndFollowsNewPointsAfterAPan()
+    {
+        import(60);
+        App.run(drag);
+        App.pickLogger("DL-MainAgain");
+        App.run("click Btn_Graph", "click Btn_StartStop", "wait 0.6", "click Btn_StartStop");
+        App.device("DL-NTC_Again", App.adv(7, 23.5f, 0, 0, 0));
+        App.scan();
+        App.item("DL-NTC_Again").GetComponentInChildren<Toggle>().isOn = true;
+        App.run(string.Empty, "click Btn_OK", "click Btn_Graph");
+        DataManager.Instance.Interval = 0.25f;
+        App.run("click Btn_StartStop", "wait 3");
+        Assert.Equal(DataManager.Instance.GraphDataCount, series(Assert.Single(lineGraphs)).pointValues.Count);
+        App.run("wait 4", "click Btn_StartStop");
+        Assert.True(DataManager.Instance.GraphDataCount > 22);
+        Assert.Equal(DataManager.Instance.GraphDataCount - 1, series(lineGraphs[0]).pointValues.Last().x);
+        DataManager.Instance.Interval = Util.DEFAULT_SAMPLING_INTERVAL;
+    }
+
+    [Fact]
+    public void FileOpenedOnGraphScreenPans()
+    {
+        App.pickLogger("DL-MainOpen");
+        App.run("click Btn_Graph", "click Btn_StartStop", "wait 1", "click Btn_StartStop");
+        DataManager.Instance.readData(App.csv("open.csv", 60, "DL-MainA:Amb.T (°C)"));
+        App.run(drag);
+        Assert.True(axes(lineGraphs[0]).xAxis.AxisMaxValue > 20);
     }
 
     [Fact]
@@ -82,7 +112,7 @@ public class GraphTests
     {
         import(60);
         Assert.Equal(20, axes(lineGraphs[0]).xAxis.AxisMaxValue);
-        App.run("down GraphContainer 0 500 200", "move 0 400 200", "move 0 200 200", "wait 0.3", "up 0", "wait 0.3");
+        App.run(drag);
         Assert.True(axes(lineGraphs[0]).xAxis.AxisMaxValue > 20);
         App.run("down GraphContainer 0 500 200", "down GraphContainer 1 600 200", "move 0 300 200 1 800 200", "wait 0.3", "up 0", "up 1", "wait 0.3");
         Assert.Equal(10, LineGraph.Range.length);

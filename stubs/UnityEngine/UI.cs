@@ -1,5 +1,6 @@
 // Stand-in for Unity's UI: events, event-system pointer types and the UI components the scripts use.
-// Setting a Toggle's isOn, an InputField's text or a Dropdown's value to a new value invokes its onValueChanged.
+// Setting a Toggle's isOn, an InputField's text or a Dropdown's value to a new value invokes its onValueChanged;
+// a Toggle that turns on turns the others of its group off.
 using System.Collections.Generic;
 using UnityEngine.EventSystems;
 
@@ -83,6 +84,11 @@ namespace UnityEngine.UI
         public UnityEvent onClick { get; } = new UnityEvent();
     }
 
+    public class ToggleGroup : UIBehaviour
+    {
+        internal List<Toggle> toggles = new List<Toggle>();
+    }
+
     public class Toggle : Selectable
     {
         public UnityEvent<bool> onValueChanged { get; } = new UnityEvent<bool>();
@@ -90,7 +96,22 @@ namespace UnityEngine.UI
         public bool isOn
         {
             get => on;
-            set { if (on != value) onValueChanged.Invoke(on = value); }
+            set
+            {
+                if (on == value)
+                    return;
+                if ((on = value) && group != null)
+                    foreach (Toggle t in group.toggles)
+                        if (t != this)
+                            t.isOn = false;
+                onValueChanged.Invoke(on);
+            }
+        }
+        ToggleGroup inGroup;
+        public ToggleGroup group
+        {
+            get => inGroup;
+            set { (inGroup = value).toggles.Add(this); }
         }
     }
 
