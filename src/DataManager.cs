@@ -153,9 +153,10 @@ public class DataManager : MonoBehaviour
             plottingStartTime = DateTime.Now;
             dataIsImported = false;
             prepareForPlotting();
-            StartCoroutine(updateGraphData());
         }
         onPlotStateChanged(b);
+        if (b)
+            StartCoroutine(updateGraphData());
     }
 
     IEnumerator updateGraphData()

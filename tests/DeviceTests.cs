@@ -76,7 +76,9 @@ public class DeviceTests
         App.run("click Btn_Header", "toggle Style3", "toggle HideReading", "click OK");
         Assert.Equal("meter3", App.find<Image>("Meter").sprite.name);
         Assert.Equal(3, Program.find("Meters").GetComponentsInChildren<Text>().Count(t => t.name == "Reading"));
-        App.run("click Btn_Header", "toggle Style3", "toggle Style5", "toggle HideReading", "click Cancel");
+        App.run("click Btn_Header", "toggle Style3", "click OK");
+        Assert.Equal("meter3", App.find<Image>("Meter").sprite.name);
+        App.run("click Btn_Header", "toggle Style5", "toggle HideReading", "click Cancel");
         Assert.Equal("meter3", App.find<Image>("Meter").sprite.name);
 
         App.run("down Meter#2 0 100 100", "down Meter#2 1 200 200", "move 0 50 50 1 250 250", "up 0", "up 1");

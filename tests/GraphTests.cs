@@ -72,13 +72,20 @@ public class GraphTests
     }
 
     [Fact]
-    public void FileOpenedOnGraphScreenPans()
+    public void FileOpenedOnGraphScreenPansAndGivesWayToAPlotOfFewerSensors()
     {
         App.pickLogger("DL-MainOpen");
         App.run("click Btn_Graph", "click Btn_StartStop", "wait 1", "click Btn_StartStop");
-        DataManager.Instance.readData(App.csv("open.csv", 60, "DL-MainA:Amb.T (°C)"));
+        DataManager.Instance.readData(App.csv("open.csv", 60, "DL-MainA:Amb.T (°C)", "DL-MainB:Sound (dB)"));
         App.run(drag);
         Assert.True(axes(lineGraphs[0]).xAxis.AxisMaxValue > 20);
+
+        App.device("DL-NTC_Open", App.adv(7, 23.5f, 0, 0, 0));
+        App.scan();
+        App.item("DL-NTC_Open").GetComponentInChildren<Toggle>().isOn = true;
+        App.run(string.Empty, "click Btn_OK", "click Btn_Graph", "click Btn_StartStop", "wait 1.2", "click Btn_StartStop");
+        Assert.True(DataManager.Instance.GraphDataCount > 1);
+        Assert.Equal(DataManager.Instance.GraphDataCount, series(Assert.Single(lineGraphs)).pointValues.Count);
     }
 
     [Fact]

@@ -1,6 +1,6 @@
 // Stand-in for Unity's UI: events, event-system pointer types and the UI components the scripts use.
 // Setting a Toggle's isOn, an InputField's text or a Dropdown's value to a new value invokes its onValueChanged;
-// a Toggle that turns on turns the others of its group off.
+// a Toggle that turns on turns the others of its group off, and one of a group stays on while no other is.
 using System.Collections.Generic;
 using UnityEngine.EventSystems;
 
@@ -98,7 +98,7 @@ namespace UnityEngine.UI
             get => on;
             set
             {
-                if (on == value)
+                if (on == value || !value && group != null && !group.toggles.Exists(t => t != this && t.on))
                     return;
                 if ((on = value) && group != null)
                     foreach (Toggle t in group.toggles)
