@@ -59,7 +59,7 @@ public static class Program
                 GameObject under = w.Length > 2 ? find(w[2]) : null;
                 if (w.Length > 2 && under == null)
                     return $"no {w[2]}\n";
-                PointerEventData up = pointer(id, Input.GetTouch(id).position);
+                PointerEventData up = pointer(id, Input.touches.First(t => t.fingerId == id).position);
                 up.pointerCurrentRaycast = new RaycastResult { gameObject = under };
                 pressed[id].GetComponentInParent<IPointerUpHandler>().OnPointerUp(up);
                 pressed.Remove(id);

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using UnityEngine;
 using System.Linq;
@@ -14,7 +15,7 @@ public class DataManager : MonoBehaviour
     SensorData[] latestData = null;
     public List<SensorType> graphTypes, meterTypes;
     public List<string> graphLabels, meterLabels;
-    Coroutine worker = null;
+    Coroutine worker = null, plotter = null;
 
     public static DataManager Instance { get; private set; }
     public bool DataAvailable => GraphDataCount > 0;
@@ -148,6 +149,8 @@ public class DataManager : MonoBehaviour
 
     public void setPlotting(bool b)
     {
+        if (plotter != null)
+            StopCoroutine(plotter);
         if (isPlotting = b)
         {
             plottingStartTime = DateTime.Now;
@@ -156,7 +159,7 @@ public class DataManager : MonoBehaviour
         }
         onPlotStateChanged(b);
         if (b)
-            StartCoroutine(updateGraphData());
+            plotter = StartCoroutine(updateGraphData());
     }
 
     IEnumerator updateGraphData()
@@ -275,14 +278,14 @@ public class DataManager : MonoBehaviour
                     graphLabels.Add(hasHeader ? pair[0] : label);
                     graphTypes.Add(hasHeader ? Util.getTypeFromTypeString(pair[1]) : graphData.Length == 1 ? SensorType.Other : (SensorType)i);
                 }
-                plottingStartTime = hasHeader ? DateTime.MinValue : DateTime.ParseExact(arr[0] + ' ' + arr[1], timeFormat, null);
+                plottingStartTime = hasHeader ? DateTime.MinValue : DateTime.ParseExact(arr[0] + ' ' + arr[1], timeFormat, CultureInfo.InvariantCulture);
                 if (hasHeader)
                     continue;
             }
             else if (plottingStartTime == DateTime.MinValue)
                 plottingStartTime = DateTime.ParseExact(arr[0], timeFormat, null);
             else
-                lastTime = DateTime.ParseExact(arr[0] + (hasHeader ? string.Empty : ' ' + arr[1]), timeFormat, null);
+                lastTime = DateTime.ParseExact(arr[0] + (hasHeader ? string.Empty : ' ' + arr[1]), timeFormat, hasHeader ? null : CultureInfo.InvariantCulture);
             for (int i = 0; i < graphData.Length; ++i)
                 graphData[i].Add(graphTypes[i].valuefactorFromString(arr[i + shift]));
         }

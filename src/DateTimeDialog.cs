@@ -26,7 +26,7 @@ public class DateTimeDialog : UiDialog
                 bool flag = DateTime.TryParseExact(
                     $"{inputs[0].text}/{inputs[1].text.PadLeft(2, '0')}/{inputs[2].text.PadLeft(2, '0')},{inputs[3].text.PadLeft(2, '0')}:{inputs[4].text.PadLeft(2, '0')}:{inputs[5].text.PadLeft(2, '0')}",
                     "yyyy/MM/dd,HH:mm:ss",
-                    null, DateTimeStyles.None, out DateTime ndt);
+                    CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime ndt);
                 buttons[1].interactable = flag;
                 if (flag)
                     result = ndt;

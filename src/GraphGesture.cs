@@ -54,7 +54,7 @@ public class GraphGesture: UIBehaviour, IPointerDownHandler, IPointerUpHandler
                 p0 = e.position;
                 break;
             case 2:
-                d0 = (Input.GetTouch(tIdx[0]).position - e.position).sqrMagnitude;
+                d0 = (getTouch(tIdx[0]).position - e.position).sqrMagnitude;
                 break;
         }
     }
@@ -64,6 +64,13 @@ public class GraphGesture: UIBehaviour, IPointerDownHandler, IPointerUpHandler
         if (ctrlLock != transform.GetSiblingIndex()) {
             return;
         }
+        int i = System.Array.IndexOf(tIdx, e.pointerId);
+        if (i < 0)
+        {
+            return;
+        }
+        if (i == 0)
+            tIdx[0] = tIdx[1];
         tIdx[--tc] = -1;
         
         if (tc>0)
@@ -100,6 +107,12 @@ public class GraphGesture: UIBehaviour, IPointerDownHandler, IPointerUpHandler
     #endregion
     
     #region update
+    // Input.GetTouch takes a place in the list, tIdx holds finger ids
+    private Touch getTouch(int id)
+    {
+        return System.Array.Find(Input.touches, t => t.fingerId == id);
+    }
+    
     private void Update()
     {
         if (isTriggered)
@@ -116,7 +129,7 @@ public class GraphGesture: UIBehaviour, IPointerDownHandler, IPointerUpHandler
         }
         else if (tc > 1)
         {
-            var d1 = (Input.GetTouch(tIdx[0]).position - Input.GetTouch(tIdx[1]).position).sqrMagnitude;
+            var d1 = (getTouch(tIdx[0]).position - getTouch(tIdx[1]).position).sqrMagnitude;
             GraphScreen.Instance.onGraphZoom(Mathf.Sqrt(d0/d1));
             d0 = d1;
         }
@@ -124,7 +137,7 @@ public class GraphGesture: UIBehaviour, IPointerDownHandler, IPointerUpHandler
         {
             if (isSplitting)
             {
-                if ((p0.y - Input.GetTouch(tIdx[0]).position.y) / (transform as RectTransform).rect.height > 0.5f)
+                if ((p0.y - getTouch(tIdx[0]).position.y) / (transform as RectTransform).rect.height > 0.5f)
                     GetComponent<GraphContainer>().onGraphSplit(isTriggered = true);
             }
         }
@@ -132,11 +145,11 @@ public class GraphGesture: UIBehaviour, IPointerDownHandler, IPointerUpHandler
         {
             if (isPanning && tIdx[0] != -1)
             {
-                GraphScreen.Instance.onGraphPan(Input.GetTouch(tIdx[0]).deltaPosition.x/(transform as RectTransform).rect.width);
+                GraphScreen.Instance.onGraphPan(getTouch(tIdx[0]).deltaPosition.x/(transform as RectTransform).rect.width);
             }
             else if (tIdx[0] != -1)
             {
-                bool isDragging = (Input.GetTouch(tIdx[0]).position - p0).sqrMagnitude > DRAG_THRESHOLD;
+                bool isDragging = (getTouch(tIdx[0]).position - p0).sqrMagnitude > DRAG_THRESHOLD;
                 isPanning = isDragging;
                 if (isDragging)
                     return;

@@ -117,6 +117,8 @@ public class GraphScreen : ScreenBase
     //===================================================================
     public void clearGraphs() {
         FitGraphY = false;
+        hiddenGraphs.Clear();
+        buttons["Btn_ShowAll"].interactable = false;
         if (itemsParent.childCount > 0) {
             foreach (Transform t in itemsParent) {
                 Destroy(t.gameObject);

@@ -103,7 +103,7 @@ public class LineGraph : UIBehaviour
                     if (offsetX < 0)
                     {
                         series.pointValues.InsertRange(0, DataManager.Instance.getDataPoints(dataIdx, Range.minInt, -offsetX));
-                        Vector2[] snaps = DataManager.Instance.getSnapshotPoints(dataIdx, Range.minInt + offsetX, Range.minInt-1);
+                        Vector2[] snaps = DataManager.Instance.getSnapshotPoints(dataIdx, Range.minInt, _currMinX-1);
                         if (snaps.Length > 0)
                         {
                             series_snap.pointValues.InsertRange(0, snaps);
@@ -133,7 +133,7 @@ public class LineGraph : UIBehaviour
                     } else {
                         series.pointValues.RemoveRange(series.pointValues.Count + offsetX2, -offsetX2);
                         int s = 0;
-                        foreach (Vector2 p in series_snap.pointValues)
+                        foreach (Vector2 p in System.Linq.Enumerable.Reverse(series_snap.pointValues))
                         {
                             if (p.x > Range.maxInt)
                             {

@@ -29,7 +29,7 @@ public class Util
 
     //-----------------------------------------------------------------------
     public static string Bytes2HexStr(byte[] bytes, string sep = "", int start = 0, int length = -1) {
-        if (length < 0) length = bytes.Length;
+        if (length < 0) length = bytes.Length - start;
         string str = string.Empty;
         for (int i = 0; i < length; start++, i++) {
             str += bytes[start].ToString("X2");

@@ -26,7 +26,7 @@ public class GraphTests
         App.pickLogger("DL-MainPlot");
         App.run("click Btn_Graph");
         DataManager.Instance.Interval = 0.25f;
-        App.run("click Btn_StartStop");
+        App.run("click Btn_StartStop", "click Btn_Snap");
         Player.run(6f);
         App.run("click Btn_Snap");
         Assert.Contains("Btn_Snapshot [button]\n", App.run("show"));
@@ -49,6 +49,10 @@ public class GraphTests
         Assert.True(axes(lineGraphs[0]).yAxis.AxisMinValue > 0.3f);
         App.run("click Btn_Fit");
         Assert.True(axes(lineGraphs[0]).yAxis.AxisMinValue < 0);
+
+        // back to the start: the first snapshot shows again and the last one leaves
+        App.run("down GraphContainer 0 200 200", "move 0 300 200", "move 0 1000 200", "wait 0.3", "up 0", "wait 0.3");
+        Assert.All(lineGraphs, g => Assert.Equal(new[] { 0f }, series(g, 1).pointValues.Select(p => p.x)));
     }
 
     [Fact]
@@ -63,10 +67,10 @@ public class GraphTests
         App.item("DL-NTC_Again").GetComponentInChildren<Toggle>().isOn = true;
         App.run(string.Empty, "click Btn_OK", "click Btn_Graph");
         DataManager.Instance.Interval = 0.25f;
-        App.run("click Btn_StartStop", "wait 3");
+        App.run("click Btn_StartStop", "click Btn_StartStop", "click Btn_StartStop", "wait 3");
         Assert.Equal(DataManager.Instance.GraphDataCount, series(Assert.Single(lineGraphs)).pointValues.Count);
         App.run("wait 4", "click Btn_StartStop");
-        Assert.True(DataManager.Instance.GraphDataCount > 22);
+        Assert.InRange(DataManager.Instance.GraphDataCount, 23, 33);
         Assert.Equal(DataManager.Instance.GraphDataCount - 1, series(lineGraphs[0]).pointValues.Last().x);
         DataManager.Instance.Interval = Util.DEFAULT_SAMPLING_INTERVAL;
     }
@@ -120,8 +124,13 @@ public class GraphTests
         import(60);
         Assert.Equal(20, axes(lineGraphs[0]).xAxis.AxisMaxValue);
         App.run(drag);
-        Assert.True(axes(lineGraphs[0]).xAxis.AxisMaxValue > 20);
-        App.run("down GraphContainer 0 500 200", "down GraphContainer 1 600 200", "move 0 300 200 1 800 200", "wait 0.3", "up 0", "up 1", "wait 0.3");
+        float max = axes(lineGraphs[0]).xAxis.AxisMaxValue;
+        Assert.True(max > 20);
+        // the first finger lifts and the second, now first in the touch list, drags on
+        App.run("down GraphContainer 1 500 200", "down GraphContainer 2 520 200", "up 1", "move 2 400 200", "move 2 200 200", "wait 0.3", "up 2", "wait 0.3");
+        Assert.True(axes(lineGraphs[0]).xAxis.AxisMaxValue > max);
+        // a third finger is left out of the pinch
+        App.run("down GraphContainer 0 500 200", "down GraphContainer 1 600 200", "down GraphContainer 2 700 200", "up 2", "move 0 300 200 1 800 200", "wait 0.3", "up 0", "up 1", "wait 0.3");
         Assert.Equal(10, LineGraph.Range.length);
 
         App.run("down GraphContainer#2 0 1 1", "up 0", "down GraphContainer#2 0 1 1", "up 0", "wait 0.3");
@@ -130,6 +139,9 @@ public class GraphTests
         Assert.Single(lineGraphs);
         App.run("click Btn_ShowAll");
         Assert.Equal(2, lineGraphs.Length);
+        App.run("down GraphContainer#2 0 1 1", "up 0", "down GraphContainer#2 0 1 1", "up 0", "wait 0.3");
+        import(60);
+        Assert.Contains("Btn_ShowAll [button] disabled", App.run("show"));
 
         App.run("down GraphContainer 0 500 200", "wait 0.7", "up 0 GraphContainer#2", "wait 0.1");
         GraphContainer merged = Assert.Single(Program.find("GraphScreen").GetComponentsInChildren<GraphContainer>());

@@ -39,6 +39,13 @@ public class LoggerFileTests
         Player.run(0.3f);
         Assert.Equal(new[] { SensorType.Other }, DataManager.Instance.graphTypes);
         Assert.Equal(new[] { "03:04:06.0", "31.0" }, DataManager.Instance.getRow(1));
+
+        // a file gone from the logger since it was listed: the logger answers ERRS
+        File.Delete(Path.Combine(logger("DL-MainFiles"), "20250102030405.txt"));
+        App.run("click File", "click Btn_1");
+        Player.run(0.3f);
+        Assert.Null(BluetoothManager.Instance.connected);
+        LoadingDialog.Hide(); // ERRS leaves it up
     }
 
     [Fact]
