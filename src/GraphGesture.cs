@@ -5,13 +5,13 @@ public class GraphGesture: UIBehaviour, IPointerDownHandler, IPointerUpHandler
 {
     #region fields
     // touch count
-    private int tc;
+    private int touchCount;
     // timestamps
-    private float st; // press down timestamp
-    private float d0; // zoom distance
-    private float pt; // previous tap
+    private float pressTime; // press down timestamp
+    private float zoomDistance; // zoom distance
+    private float prevTapTime; // previous tap
     // displacement
-    private Vector2 p0 = Vector2.zero; // press down position (screen coords)
+    private Vector2 pressPosition = Vector2.zero; // press down position (screen coords)
     // gesture state
     private bool isPanning;
     private bool isSplitting;
@@ -24,7 +24,7 @@ public class GraphGesture: UIBehaviour, IPointerDownHandler, IPointerUpHandler
     private readonly float TAP_THRESHOLD = 0.2f; // seconds
     private readonly float DOUBLETAP_THRESHOLD = 0.2f; // seconds
     // touches pool management
-    private int[] tIdx = new int[]{-1,-1};
+    private int[] touchIds = new int[]{-1,-1};
     
     #endregion
     
@@ -41,20 +41,20 @@ public class GraphGesture: UIBehaviour, IPointerDownHandler, IPointerUpHandler
             return;
         }
         
-        if (tc == 2)
+        if (touchCount == 2)
         {
             return;
         }
-        tIdx[tc++] = e.pointerId;
+        touchIds[touchCount++] = e.pointerId;
         
-        switch (tc)
+        switch (touchCount)
         {
             case 1:
-                st = Time.realtimeSinceStartup;
-                p0 = e.position;
+                pressTime = Time.realtimeSinceStartup;
+                pressPosition = e.position;
                 break;
             case 2:
-                d0 = (getTouch(tIdx[0]).position - e.position).sqrMagnitude;
+                zoomDistance = (getTouch(touchIds[0]).position - e.position).sqrMagnitude;
                 break;
         }
     }
@@ -64,16 +64,16 @@ public class GraphGesture: UIBehaviour, IPointerDownHandler, IPointerUpHandler
         if (ctrlLock != transform.GetSiblingIndex()) {
             return;
         }
-        int i = System.Array.IndexOf(tIdx, e.pointerId);
+        int i = System.Array.IndexOf(touchIds, e.pointerId);
         if (i < 0)
         {
             return;
         }
         if (i == 0)
-            tIdx[0] = tIdx[1];
-        tIdx[--tc] = -1;
+            touchIds[0] = touchIds[1];
+        touchIds[--touchCount] = -1;
         
-        if (tc>0)
+        if (touchCount>0)
         {
             return;
         }
@@ -81,16 +81,16 @@ public class GraphGesture: UIBehaviour, IPointerDownHandler, IPointerUpHandler
         
         var t = Time.realtimeSinceStartup;
         
-        if (pt > 0)
+        if (prevTapTime > 0)
         {
-            if (t-pt <= DOUBLETAP_THRESHOLD)
+            if (t-prevTapTime <= DOUBLETAP_THRESHOLD)
             {
                 GetComponent<GraphContainer>().onDoubleTap();
             }
-            pt = 0;
-        } else if (t - st < TAP_THRESHOLD)
+            prevTapTime = 0;
+        } else if (t - pressTime < TAP_THRESHOLD)
         {
-            if (pt == 0) pt = t;
+            if (prevTapTime == 0) prevTapTime = t;
         } else if (isLongPressed)
         {
             if (!isSplitting)
@@ -107,7 +107,7 @@ public class GraphGesture: UIBehaviour, IPointerDownHandler, IPointerUpHandler
     #endregion
     
     #region update
-    // Input.GetTouch takes a place in the list, tIdx holds finger ids
+    // Input.GetTouch takes a place in the list, touchIds holds finger ids
     private Touch getTouch(int id)
     {
         return System.Array.Find(Input.touches, t => t.fingerId == id);
@@ -119,42 +119,42 @@ public class GraphGesture: UIBehaviour, IPointerDownHandler, IPointerUpHandler
         {
             return;
         }
-        else if (tc == 0)
+        else if (touchCount == 0)
         {
-            if (pt > 0 && Time.realtimeSinceStartup - pt > DOUBLETAP_THRESHOLD)
+            if (prevTapTime > 0 && Time.realtimeSinceStartup - prevTapTime > DOUBLETAP_THRESHOLD)
             {
                 GetComponent<GraphContainer>().onTap();
-                pt = 0;
+                prevTapTime = 0;
             }
         }
-        else if (tc > 1)
+        else if (touchCount > 1)
         {
-            var d1 = (getTouch(tIdx[0]).position - getTouch(tIdx[1]).position).sqrMagnitude;
-            GraphScreen.Instance.onGraphZoom(Mathf.Sqrt(d0/d1));
-            d0 = d1;
+            var d1 = (getTouch(touchIds[0]).position - getTouch(touchIds[1]).position).sqrMagnitude;
+            GraphScreen.Instance.onGraphZoom(Mathf.Sqrt(zoomDistance/d1));
+            zoomDistance = d1;
         }
-        else if (isLongPressed && tIdx[0] != -1)
+        else if (isLongPressed && touchIds[0] != -1)
         {
             if (isSplitting)
             {
-                if ((p0.y - getTouch(tIdx[0]).position.y) / (transform as RectTransform).rect.height > 0.5f)
+                if ((pressPosition.y - getTouch(touchIds[0]).position.y) / (transform as RectTransform).rect.height > 0.5f)
                     GetComponent<GraphContainer>().onGraphSplit(isTriggered = true);
             }
         }
         else
         {
-            if (isPanning && tIdx[0] != -1)
+            if (isPanning && touchIds[0] != -1)
             {
-                GraphScreen.Instance.onGraphPan(getTouch(tIdx[0]).deltaPosition.x/(transform as RectTransform).rect.width);
+                GraphScreen.Instance.onGraphPan(getTouch(touchIds[0]).deltaPosition.x/(transform as RectTransform).rect.width);
             }
-            else if (tIdx[0] != -1)
+            else if (touchIds[0] != -1)
             {
-                bool isDragging = (getTouch(tIdx[0]).position - p0).sqrMagnitude > DRAG_THRESHOLD;
+                bool isDragging = (getTouch(touchIds[0]).position - pressPosition).sqrMagnitude > DRAG_THRESHOLD;
                 isPanning = isDragging;
                 if (isDragging)
                     return;
                 
-                bool isLongPressing = Time.realtimeSinceStartup - st > LONGPRESS_THRESHOLD;
+                bool isLongPressing = Time.realtimeSinceStartup - pressTime > LONGPRESS_THRESHOLD;
                 isLongPressed = isLongPressing;
                 if (!isLongPressing)
                     return;
