@@ -12,7 +12,7 @@ public class GraphContainer : UIBehaviour
     public Transform graphs;    // graph layer
     public Transform xAxis;     // x axis ruler
     public GameObject prefab;   // ruler prefab
-    private float tt;
+    private float lastTapTime;
     //// end fields declaration ////
     
     private static readonly string[] names = new string[]{"Ambient temperature","Temperature","Noise level","Light intensity","Temperature"};
@@ -20,8 +20,8 @@ public class GraphContainer : UIBehaviour
     #region gesture handler
     public void onTap()
     {
-        bool recentTap = Time.realtimeSinceStartup - tt < 0.5f;
-        tt = Time.realtimeSinceStartup;
+        bool recentTap = Time.realtimeSinceStartup - lastTapTime < 0.5f;
+        lastTapTime = Time.realtimeSinceStartup;
         if (recentTap)
         {
             return;
@@ -79,9 +79,8 @@ public class GraphContainer : UIBehaviour
         // set new graph label here
         GetComponentsInChildren<Text>()[0].text = DataManager.Instance.graphLabels[transform.GetSiblingIndex()];
         
-        var newOne = g??Instantiate(prefab).GetComponent<LineGraph>();
-        g = newOne;
-        newOne.transform.SetParent(graphs, false);
+        g = g??Instantiate(prefab).GetComponent<LineGraph>();
+        g.transform.SetParent(graphs, false);
         if (fresh) g.init(transform.GetSiblingIndex());
     }
     
@@ -110,18 +109,18 @@ public class GraphContainer : UIBehaviour
         Vector3[] v = new Vector3[4];
         tran.GetWorldCorners(v);
         
-        Vector3 tl = v[0];
-        Vector3 br = v[2];
+        Vector3 bl = v[0];
+        Vector3 tr = v[2];
         
-        float width = br.x - tl.x;
-        float height = br.y - tl.y;
+        float width = tr.x - bl.x;
+        float height = tr.y - bl.y;
         
         // xscale = screen_width / width
         float scale = Screen.width / width;
-        // calculate coordsys y of bottom (TL_y)
-        int b0 = Mathf.CeilToInt(tl.y * scale);
-        // calculate coordsys y of top (BR_y)
-        int b1 = Mathf.FloorToInt(br.y * scale);
+        // calculate coordsys y of bottom (BL_y)
+        int b0 = Mathf.CeilToInt(bl.y * scale);
+        // calculate coordsys y of top (TR_y)
+        int b1 = Mathf.FloorToInt(tr.y * scale);
         
         // compose texture
         int bh = b1 - b0;
