@@ -19,24 +19,24 @@ public static class Extensions
         List<AxisValue> l = new List<AxisValue>();
 
         float amp = MAX[(int)t] - MIN[(int)t];
-        float rh = (max - min) * amp;
-        float min2 = min * amp;
-        float max2 = max * amp;
+        float range = (max - min) * amp;
+        float minValue = min * amp;
+        float maxValue = max * amp;
 
         int i = 1;
         for (; i < intervals[(int)t].Length; i++)
-            if (rh < intervals[(int)t][i]) { i--; break; }
-        float v1 = intervals[(int)t][i - 2 < 0 ? 0 : i - 2];
-        float v21 = intervals[(int)t][i - 1 < 0 ? 0 : i - 1];
+            if (range < intervals[(int)t][i]) { i--; break; }
+        float step = intervals[(int)t][i - 2 < 0 ? 0 : i - 2];
+        float labelStep = intervals[(int)t][i - 1 < 0 ? 0 : i - 1];
 
-        for (float f0 = ((int)Math.Floor(min2 / v1)) * v1; f0 <= max2; f0 += v1)
+        for (float f0 = ((int)Math.Floor(minValue / step)) * step; f0 <= maxValue; f0 += step)
         {
-            if (f0 < min2 || f0 < 0 || f0 > amp) continue;
+            if (f0 < minValue || f0 < 0 || f0 > amp) continue;
             l.Add(
                 new AxisValue()
                 {
-                    pos = (f0 - min2) / rh,
-                    label = f0 % v21 < v1 ? ValueString(t, f0 + MIN[(int)t], true) : string.Empty
+                    pos = (f0 - minValue) / range,
+                    label = f0 % labelStep < step ? ValueString(t, f0 + MIN[(int)t], true) : string.Empty
                 }
             );
         }
@@ -71,9 +71,9 @@ public static class Extensions
     {
         return f * (MAX[(int)t] - MIN[(int)t]) + MIN[(int)t];
     }
-    public static string ValueString(this SensorType t, float f, bool b = false)
+    public static string ValueString(this SensorType t, float f, bool isValue = false)
     {
-        if (!b)
+        if (!isValue)
             f = Factor2Value(t, f);
         switch (t)
         {
@@ -88,20 +88,20 @@ public static class Extensions
     public static SensorData getSensorData(this SensorType t, byte[] data)
     {
 
-        byte[] offset = new byte[4];
-        Array.Copy(data, OFFSET[(int)t], offset, 0, 4);
+        byte[] bytes = new byte[4];
+        Array.Copy(data, OFFSET[(int)t], bytes, 0, 4);
 
         float f;
         switch (t)
         {
             case SensorType.dB:
-                f = BitConverter.ToInt32(offset, 0) & 0xFF;
+                f = BitConverter.ToInt32(bytes, 0) & 0xFF;
                 break;
             case SensorType.Lux:
-                f = BitConverter.ToInt32(offset, 0) >> 8;
+                f = BitConverter.ToInt32(bytes, 0) >> 8;
                 break;
             default:
-                f = BitConverter.ToSingle(offset, 0);
+                f = BitConverter.ToSingle(bytes, 0);
                 break;
         }
         return new SensorData(t, t.Value2Factor(f));
