@@ -6,7 +6,7 @@ using UnityEngine.UI;
 
 public class GraphScreen : ScreenBase
 {
-    private static readonly int MIN_COUNT = 21;
+    public static readonly int MIN_COUNT = 21;
 
     public Transform itemsParent;
     public GameObject prefab;

@@ -47,7 +47,7 @@ public class LineGraph : UIBehaviour
     private readonly int UPPER_PADDING_INT = 20;
     private readonly int LOWER_PADDING_INT = 40;
     
-    private Color[] cs = new Color[]{Color.red, Color.green,Color.blue,Color.yellow};
+    private Color[] colors = new Color[]{Color.red, Color.green,Color.blue,Color.yellow};
     
     private readonly float[] intervals = new float[]{0.5f, 1, 5, 10, 30, 60, 5*60, 10*60, 30*60, 3600, 6*3600, 12*3600, 24*3600, 24*3600*5, 24*3600*10};
     
@@ -65,16 +65,16 @@ public class LineGraph : UIBehaviour
         series = (graph = GetComponent<WMG_Axis_Graph>()).addSeries();
         series.hidePoints = true;
         series.lineScale = 0.5f;
-        series.lineColor = c ?? cs[i];
+        series.lineColor = c ?? colors[i];
         
-        series_snap = (graph = GetComponent<WMG_Axis_Graph>()).addSeries();
+        series_snap = graph.addSeries();
         series_snap.hideLines = true;
         series_snap.lineScale = 0.75f;
-        series_snap.pointColor = c ?? cs[i];
+        series_snap.pointColor = c ?? colors[i];
         
         if (DataManager.Instance.DataAvailable)
         {
-            series.pointValues.AddRange(DataManager.Instance.getDataPoints(dataIdx, 0, Mathf.Min(DataManager.Instance.GraphDataCount,21)));
+            series.pointValues.AddRange(DataManager.Instance.getDataPoints(dataIdx, 0, Mathf.Min(DataManager.Instance.GraphDataCount,GraphScreen.MIN_COUNT)));
         }
         
         Range = new VisibleRange(DataManager.Instance.dataIsImported ? series.pointValues.Count - 1 : 20);
@@ -94,22 +94,22 @@ public class LineGraph : UIBehaviour
     {
         if (!GraphScreen.Instance.isFillingGraph && (graph.xAxis.AxisMaxValue != Range.max || graph.xAxis.AxisMinValue != Range.min))
         {
-            int offsetX = Range.minInt - _currMinX;
-            int offsetX2 = Range.maxInt - _currMaxX;
-            if (offsetX != 0 || offsetX2 != 0)
+            int offsetMinX = Range.minInt - _currMinX;
+            int offsetMaxX = Range.maxInt - _currMaxX;
+            if (offsetMinX != 0 || offsetMaxX != 0)
             {
-                if (offsetX < series.pointValues.Count && -offsetX2 < series.pointValues.Count)
+                if (offsetMinX < series.pointValues.Count && -offsetMaxX < series.pointValues.Count)
                 {
-                    if (offsetX < 0)
+                    if (offsetMinX < 0)
                     {
-                        series.pointValues.InsertRange(0, DataManager.Instance.getDataPoints(dataIdx, Range.minInt, -offsetX));
+                        series.pointValues.InsertRange(0, DataManager.Instance.getDataPoints(dataIdx, Range.minInt, -offsetMinX));
                         Vector2[] snaps = DataManager.Instance.getSnapshotPoints(dataIdx, Range.minInt, _currMinX-1);
                         if (snaps.Length > 0)
                         {
                             series_snap.pointValues.InsertRange(0, snaps);
                         }
                     } else {
-                        series.pointValues.RemoveRange(0, offsetX);
+                        series.pointValues.RemoveRange(0, offsetMinX);
                         int s = 0;
                         foreach (Vector2 p in series_snap.pointValues)
                         {
@@ -122,16 +122,16 @@ public class LineGraph : UIBehaviour
                             series_snap.pointValues.RemoveRange(0,s);
                     }
                     
-                    if (offsetX2 > 0)
+                    if (offsetMaxX > 0)
                     {
-                        series.pointValues.AddRange(DataManager.Instance.getDataPoints(dataIdx, _currMaxX + 1, offsetX2));
+                        series.pointValues.AddRange(DataManager.Instance.getDataPoints(dataIdx, _currMaxX + 1, offsetMaxX));
                         Vector2[] snaps2 = DataManager.Instance.getSnapshotPoints(dataIdx, _currMaxX+1, Range.maxInt);
                         if (snaps2.Length > 0)
                         {
                             series_snap.pointValues.AddRange(snaps2);
                         }
                     } else {
-                        series.pointValues.RemoveRange(series.pointValues.Count + offsetX2, -offsetX2);
+                        series.pointValues.RemoveRange(series.pointValues.Count + offsetMaxX, -offsetMaxX);
                         int s = 0;
                         foreach (Vector2 p in System.Linq.Enumerable.Reverse(series_snap.pointValues))
                         {
@@ -164,13 +164,13 @@ public class LineGraph : UIBehaviour
     {
         Transform labels = GetComponentInParent<GraphContainer>().xAxis;
         
-        float duration = DataManager.Instance.Interval;
+        float interval = DataManager.Instance.Interval;
         
         float minPadding = Range.min < 0 ? -Range.min : 0;
-        float padStart = Range.min * duration;
-        float padMid = (Range.min + minPadding) * duration;
-        float padEnd = Range.max * duration;
-        float len = Range.length2 * duration;
+        float padStart = Range.min * interval;
+        float padMid = (Range.min + minPadding) * interval;
+        float padEnd = Range.max * interval;
+        float len = Range.axisLength * interval;
         
         int i = 1;
         for (; i < intervals.Length; i++)
@@ -183,13 +183,13 @@ public class LineGraph : UIBehaviour
         }
         
         List<float> vals = new List<float>();
-        float ii = intervals[i-2 < 0 ? 0 : i-2];
-        float ii2 = intervals[i-1 < 0 ? 0 : i-1];
-        float t0 = (float)Math.Floor(padMid/ii)*ii;
+        float step = intervals[i-2 < 0 ? 0 : i-2];
+        float labelStep = intervals[i-1 < 0 ? 0 : i-1];
+        float t0 = (float)Math.Floor(padMid/step)*step;
         while(t0 <= padEnd)
         {
-            vals.Add(t0 % ii2 == 0 ? -t0 : t0);
-            t0 += ii;
+            vals.Add(t0 % labelStep == 0 ? -t0 : t0);
+            t0 += step;
         }
         
         Util.clearChild(labels.transform);
@@ -351,7 +351,7 @@ public class VisibleRange
     public float min { get { return max - length / right; } }
     public float max { get { return midPoint + half; } }
     public float length { get { return half * 2; } }
-    public float length2 { get { return length / right; } }
+    public float axisLength { get { return length / right; } }
     public int minInt { get { return Mathf.Max(Mathf.FloorToInt(min),0); } }
     public int maxInt { get { return Mathf.CeilToInt(max); } }
     public int lengthInt { get { return (maxInt - minInt) + 1; } }
@@ -360,8 +360,8 @@ public class VisibleRange
     // range constructors
     public VisibleRange(int max)
     {
-        float ratio = max > MAX_HALF ? MAX_HALF : max;
-        half = ratio / 2;
+        float len = max > MAX_HALF ? MAX_HALF : max;
+        half = len / 2;
         midPoint = max-half;
     }
     
