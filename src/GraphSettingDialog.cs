@@ -4,8 +4,8 @@ using System;
 
 public class GraphSettingDialog : UiDialog
 {
-    static readonly int[] values = { 1000, 60, 60, 24 };
-    static readonly float[] values2 = { 0, 0.001f, 1, 60, 3600, 86400 };
+    static readonly int[] unitSteps = { 1000, 60, 60, 24 };
+    static readonly float[] unitSeconds = { 0, 0.001f, 1, 60, 3600, 86400 };
 
     public static float[] param = new float[2];
     static bool locked = false;
@@ -14,7 +14,6 @@ public class GraphSettingDialog : UiDialog
     {
 
         UiDialogHandle handle = UiDialog.Show("GraphSettingDialog");
-        Text[] texts = handle.Dialog.GetComponentsInChildren<Text>(true);
         InputField[] inputs = handle.Dialog.GetComponentsInChildren<InputField>();
         Dropdown[] dropdowns = handle.Dialog.GetComponentsInChildren<Dropdown>();
         Button[] buttons = handle.Dialog.GetComponentsInChildren<Button>();
@@ -24,7 +23,7 @@ public class GraphSettingDialog : UiDialog
         float dt = DataManager.Instance.Duration;
         param[1] = it;
         param[0] = dt;
-        string[] aaa = { "New Duration: ", "New Interval: " };
+        string[] logLabels = { "New Duration: ", "New Interval: " };
 
         // determine initial input value & dropdown selection for interval 
         if (it == Util.DEFAULT_SAMPLING_INTERVAL)
@@ -38,7 +37,7 @@ public class GraphSettingDialog : UiDialog
         {
             int i = 0;
             it *= 1000;
-            while (it >= values[i] && i < (values.Length - 1)) it /= values[i++];
+            while (it >= unitSteps[i] && i < (unitSteps.Length - 1)) it /= unitSteps[i++];
             inputs[1].contentType = InputField.ContentType.IntegerNumber;
             inputs[1].text = string.Format("{0:N0}", it);
             inputs[1].interactable = true;
@@ -56,7 +55,7 @@ public class GraphSettingDialog : UiDialog
         else
         {
             int i = 1;
-            while (i < values.Length && dt > values[i]) dt /= values[i++];
+            while (i < unitSteps.Length && dt > unitSteps[i]) dt /= unitSteps[i++];
             inputs[0].contentType = InputField.ContentType.IntegerNumber;
             inputs[0].text = string.Format("{0:N0}", dt);
             inputs[0].interactable = true;
@@ -67,15 +66,15 @@ public class GraphSettingDialog : UiDialog
         foreach (InputField input in inputs)
             input.onValueChanged.AddListener((str) => {
                 int i = input.name == "Duration" ? 0 : 1;
-                float ivt;
-                if (float.TryParse(str, out ivt))
+                float value;
+                if (float.TryParse(str, out value))
                 {
-                    float ivt2 = ivt * values2[dropdowns[i].value + (1 - i)];
-                    if (i == 0 || ivt2 >= 0.5f)
+                    float seconds = value * unitSeconds[dropdowns[i].value + (1 - i)];
+                    if (i == 0 || seconds >= 0.5f)
                     {
-                        param[i] = ivt2;
-                        Debug.Log(aaa[i] + param[i]);
-                        buttons[1].interactable = (i == 0 || dropdowns[i].value != 1 || ivt % 100 == 0);
+                        param[i] = seconds;
+                        Debug.Log(logLabels[i] + param[i]);
+                        buttons[1].interactable = (i == 0 || dropdowns[i].value != 1 || value % 100 == 0);
                     }
                     else
                     {
