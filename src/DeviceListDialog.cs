@@ -6,7 +6,7 @@ using System.Collections.Generic;
 public class DeviceListDialog : UiDialog
 {
     private static GameObject prefab;
-    private static readonly long[] values2 = { 0, 1, 1000, 60000, 3600000 };
+    private static readonly long[] unitMillis = { 0, 1, 1000, 60000, 3600000 };
     private static List<BluetoothDevice> devices = new List<BluetoothDevice>();
     Button btnConfirm;
     DateTime t0, t1;
@@ -19,34 +19,35 @@ public class DeviceListDialog : UiDialog
     public static UiDialogHandle Show(Action<int> callback = null)
     {
         UiDialogHandle handle = UiDialog.Show("DeviceListDialog");
-        Transform container = (handle.Dialog as DeviceListDialog).container;
+        DeviceListDialog dialog = (DeviceListDialog)handle.Dialog;
+        Transform container = dialog.container;
 
         devices.Clear();
-        ((DeviceListDialog)handle.Dialog).t0 = ((DeviceListDialog)handle.Dialog).t1 = DateTime.Now;
+        dialog.t0 = dialog.t1 = DateTime.Now;
         interval = (long)(Util.DEFAULT_SAMPLING_INTERVAL * 1000);
 
         Button[] buttons = handle.Dialog.GetComponentsInChildren<Button>();
-        buttons[0].GetComponentInChildren<Text>().text = ((DeviceListDialog)handle.Dialog).t0.GetString();
+        buttons[0].GetComponentInChildren<Text>().text = dialog.t0.GetString();
         buttons[0].onClick.AddListener(() => {
-            DateTimeDialog.Show(((DeviceListDialog)handle.Dialog).t0, (int i) => {
-                if (i > 0) buttons[0].GetComponentInChildren<Text>().text = (((DeviceListDialog)handle.Dialog).t0 = DateTimeDialog.result).GetString();
+            DateTimeDialog.Show(dialog.t0, (int i) => {
+                if (i > 0) buttons[0].GetComponentInChildren<Text>().text = (dialog.t0 = DateTimeDialog.result).GetString();
             });
         });
-        buttons[1].GetComponentInChildren<Text>().text = ((DeviceListDialog)handle.Dialog).t1.GetString();
+        buttons[1].GetComponentInChildren<Text>().text = dialog.t1.GetString();
         buttons[1].onClick.AddListener(() => {
-            DateTimeDialog.Show(((DeviceListDialog)handle.Dialog).t1, (int i) => {
-                if (i > 0) buttons[1].GetComponentInChildren<Text>().text = (((DeviceListDialog)handle.Dialog).t1 = DateTimeDialog.result).GetString();
+            DateTimeDialog.Show(dialog.t1, (int i) => {
+                if (i > 0) buttons[1].GetComponentInChildren<Text>().text = (dialog.t1 = DateTimeDialog.result).GetString();
             });
         });
         buttons[2].onClick.AddListener(() => {
-            ((DeviceListDialog)handle.Dialog).Hide();
+            dialog.Hide();
         });
         buttons[3].onClick.AddListener(() => {
-            ((DeviceListDialog)handle.Dialog).Hide();
-            BluetoothManager.Instance.schedule(devices.ToArray(), ((DeviceListDialog)handle.Dialog).t0, ((DeviceListDialog)handle.Dialog).t1, interval);
+            dialog.Hide();
+            BluetoothManager.Instance.schedule(devices.ToArray(), dialog.t0, dialog.t1, interval);
         });
-        ((DeviceListDialog)handle.Dialog).btnConfirm = buttons[3]  ;
-        ((DeviceListDialog)handle.Dialog).btnConfirm.interactable = false;
+        dialog.btnConfirm = buttons[3];
+        dialog.btnConfirm.interactable = false;
 
         InputField input = handle.Dialog.GetComponentInChildren<InputField>();
         Dropdown dropdown = handle.Dialog.GetComponentInChildren<Dropdown>();
@@ -56,7 +57,7 @@ public class DeviceListDialog : UiDialog
             {
                 if (!(dropdown.value == 1 && l % 100 != 0))
                 {
-                    interval = l * values2[dropdown.value];
+                    interval = l * unitMillis[dropdown.value];
                     return;
                 }
             }
