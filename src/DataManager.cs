@@ -233,7 +233,7 @@ public class DataManager : MonoBehaviour
     public void saveData()
     {
 
-        UiDialogHandle handle = InputDialog.Show("Save data", "Please input file name:", plottingStartTime.ToString("yyyyMMddHHmmss"), (fname) =>
+        InputDialog.Show("Save data", "Please input file name:", plottingStartTime.ToString("yyyyMMddHHmmss"), (fname) =>
         {
             StreamWriter writer = File.CreateText(Util.DataPath + $"/{fname}.csv");
             writer.Write("Time" + Util.Separater);
@@ -289,14 +289,14 @@ public class DataManager : MonoBehaviour
             for (int i = 0; i < graphData.Length; ++i)
                 graphData[i].Add(graphTypes[i].valuefactorFromString(arr[i + shift]));
         }
-        var ims = lastTime.Subtract(plottingStartTime).TotalMilliseconds;
-        var samp = (float)(ims / (graphData[0].Count - 1));
-        if (samp % 100 != 0) {
-            Interval = Mathf.Ceil(samp / 100) / 10;
-            Duration = (float)(ims / 1000 + 1);
+        var totalMs = lastTime.Subtract(plottingStartTime).TotalMilliseconds;
+        var intervalMs = (float)(totalMs / (graphData[0].Count - 1));
+        if (intervalMs % 100 != 0) {
+            Interval = Mathf.Ceil(intervalMs / 100) / 10;
+            Duration = (float)(totalMs / 1000 + 1);
         } else {
-            Interval = samp/1000;
-            Duration = (float)ims/1000;
+            Interval = intervalMs/1000;
+            Duration = (float)totalMs/1000;
         }
     }
 }
