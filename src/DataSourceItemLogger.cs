@@ -17,23 +17,23 @@ public class DataSourceItemLogger : DataSourceItemBase
         if (locked)
             return;
         locked = true;
-        bool flag = toggles[idx].isOn;
+        bool isOn = toggles[idx].isOn;
         if (idx == 0)
         {
-            if (updateQuota(flag ? 4 : -count))
+            if (updateQuota(isOn ? 4 : -count))
             {
-                this.flag = (byte)(flag ? 0x0f : 0);
-                count = flag ? 4 : 0;
+                this.flag = (byte)(isOn ? 0x0f : 0);
+                count = isOn ? 4 : 0;
                 foreach (var toggle in toggles)
-                    toggle.isOn = flag;
+                    toggle.isOn = isOn;
             }
             else
                 toggles[0].isOn = false;
         }
-        else if (updateQuota(flag ? 1 : -1))
+        else if (updateQuota(isOn ? 1 : -1))
         {
             this.flag ^= (byte)(1 << (idx - 1));
-            count += flag ? 1 : -1;
+            count += isOn ? 1 : -1;
             toggles[0].isOn = count > 0;
         }
         else

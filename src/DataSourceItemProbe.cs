@@ -15,11 +15,11 @@ public class DataSourceItemProbe : DataSourceItemBase
         if (locked)
             return;
         locked = true;
-        bool flag = toggle.isOn;
-        if (updateQuota(flag ? 1 : -1))
+        bool isOn = toggle.isOn;
+        if (updateQuota(isOn ? 1 : -1))
         {
-            this.flag = (byte)(flag ? 1 : 0);
-            count = flag ? 1 : 0;
+            this.flag = (byte)(isOn ? 1 : 0);
+            count = isOn ? 1 : 0;
         }
         else
             toggle.isOn = false;

@@ -41,9 +41,9 @@ public class MeterScreen : ScreenBase
             foreach (KeyValuePair<string, byte> p in DataManager.Instance.ListenList) {
                 int i = 0;
                 int sensors = p.Value & 0x0F;
-                int probes = p.Value >> 4;
+                int flag = p.Value >> 4;
                 while (sensors > 0) {
-                    if ((probes & (1 << i++)) > 0) {
+                    if ((flag & (1 << i++)) > 0) {
                         GameObject meterItem = GameObject.Instantiate(meterPrefab);
                         meterItem.transform.SetParent(itemsParent, false);
                         meterItem.GetComponent<MeterListItem>().init(p.Key);
