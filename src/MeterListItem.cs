@@ -7,7 +7,7 @@ public class MeterListItem: MonoBehaviour
     private bool initialized;
     private SensorData latestData;
     public int visibility = 0;
-    private float lt=0;
+    private float lastUpdateTime=0;
     public Meter meter;
     
     private static readonly string[] names = new string[]{"Ambient temperature","Temperature","Noise level","Light intensity","Temperature"};
@@ -16,9 +16,9 @@ public class MeterListItem: MonoBehaviour
     
     private void Update()
     {
-        if (lt < DataManager.Instance.LastUpdateTime)
+        if (lastUpdateTime < DataManager.Instance.LastUpdateTime)
         {
-            lt = DataManager.Instance.LastUpdateTime;
+            lastUpdateTime = DataManager.Instance.LastUpdateTime;
             updateStreamData();
         }
     }
@@ -32,7 +32,7 @@ public class MeterListItem: MonoBehaviour
         
         reading = texts[1];
         
-        lt = 0;
+        lastUpdateTime = 0;
         updateStreamData();
         meter.setBackground(6 * latestData.MeterType);
         
@@ -99,8 +99,8 @@ public class MeterListItem: MonoBehaviour
         UiDialog.Show("MeterSettingDialog", this).Hidden += (d, result) => {
             if ((bool)result)
             {
-                meter.setBackground(latestData.MeterType * 6 + (d as MeterSettingDialog).i);
-                applyVisibility((d as MeterSettingDialog).v);
+                meter.setBackground(latestData.MeterType * 6 + (d as MeterSettingDialog).style);
+                applyVisibility((d as MeterSettingDialog).visibility);
             }
         };
     }

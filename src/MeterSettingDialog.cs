@@ -4,7 +4,7 @@ using UnityEngine.UI;
 public class MeterSettingDialog : UiDialog
 {
     MeterListItem target;
-    public int i, v;
+    public int style, visibility;
     public override void OnShow(object param)
     {
         target = param as MeterListItem;
@@ -31,14 +31,14 @@ public class MeterSettingDialog : UiDialog
         {
             if (t.isOn )
             {
-                if (i < 2)
-                    v |= 0x02 >> i;
+                if (style < 2)
+                    visibility |= 0x02 >> style;
                 else
                     break;
             }
-            i++;
+            style++;
         }
-        i -= 2;
+        style -= 2;
     }
 
     public void triggerMeters() {
