@@ -41,7 +41,7 @@ public class FileListDialog : UiDialog
         {
             GameObject go = Instantiate(prefab);
             go.GetComponent<FileListItem>().init(fi, (f) => {
-                handle.Dialog.StartCoroutine(dummy(handle.Dialog, f));
+                handle.Dialog.StartCoroutine(askFileAction(handle.Dialog, f));
             });
             go.transform.SetParent(container, false);
         }
@@ -49,7 +49,7 @@ public class FileListDialog : UiDialog
         handle.Hidden += (UiDialog d, object o) => { callback(o); };
     }
 
-    static IEnumerator dummy(UiDialog d, FileInfo f)
+    static IEnumerator askFileAction(UiDialog d, FileInfo f)
     {
         while (true)
         {

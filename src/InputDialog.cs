@@ -9,33 +9,33 @@ public class InputDialog : UiDialog
     public Text inst;
     public InputField ifld;
 
-    public static UiDialogHandle Show(string hdr, string instruction, string vlu, Action<string> onConfirmCallback)
+    public static UiDialogHandle Show(string header, string instruction, string value, Action<string> onConfirmCallback)
     {
         UiDialogHandle handle = UiDialog.Show("InputDialog");
-        InputDialog id = handle.Dialog as InputDialog;
+        InputDialog dialog = handle.Dialog as InputDialog;
 
-        id.header.text = hdr;
-        id.inst.text = instruction;
-        id.ifld.text = vlu;
+        dialog.header.text = header;
+        dialog.inst.text = instruction;
+        dialog.ifld.text = value;
 
         foreach (Button b in handle.Dialog.GetComponentsInChildren<Button>())
         {
             if (b.transform.GetSiblingIndex() > 0)
                 b.onClick.AddListener(() =>
                 {
-                    if (File.Exists(Util.DataPath + "/" + id.ifld.text + ".csv"))
-                        MessageDialog.Show("File \"" + id.ifld.text + "\" already exists, overwrite ?", new string[] { "No", "Yes" }, (int i) =>
+                    if (File.Exists(Util.DataPath + "/" + dialog.ifld.text + ".csv"))
+                        MessageDialog.Show("File \"" + dialog.ifld.text + "\" already exists, overwrite ?", new string[] { "No", "Yes" }, (int i) =>
                         {
                             if (i > 0)
                             {
                                 handle.Dialog.Hide();
-                                onConfirmCallback(id.ifld.text);
+                                onConfirmCallback(dialog.ifld.text);
                             }
                         });
                     else
                     {
                         handle.Dialog.Hide();
-                        onConfirmCallback(id.ifld.text);
+                        onConfirmCallback(dialog.ifld.text);
                     }
                 });
             else

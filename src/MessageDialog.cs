@@ -4,16 +4,16 @@ using System;
 
 public class MessageDialog : UiDialog
 {
-    public static UiDialogHandle Show(string msg, string[] bns, Action<int> callback = null)
+    public static UiDialogHandle Show(string msg, string[] labels, Action<int> callback = null)
     {
         UiDialogHandle handle = UiDialog.Show("MessageDialog");
         foreach (Button b in handle.Dialog.GetComponentsInChildren<Button>())
         {
             int i = b.transform.GetSiblingIndex();
-            b.gameObject.SetActive(i < bns.Length);
+            b.gameObject.SetActive(i < labels.Length);
             if (b.gameObject.activeSelf)
             {
-                b.GetComponentInChildren<Text>().text = bns[i];
+                b.GetComponentInChildren<Text>().text = labels[i];
                 b.onClick.AddListener(() => { handle.Dialog.Hide(i); });
             }
         }
