@@ -132,9 +132,9 @@ public class GraphScreen : ScreenBase
         int gc = DataManager.Instance.getDataCount();
 
         for (int i = 0; i < gc; i++) {
-            GameObject prefab = GameObject.Instantiate(this.prefab) as GameObject;
-            prefab.transform.SetParent(itemsParent, false);
-            GraphContainer c = prefab.GetComponent<GraphContainer>();
+            GameObject graph = GameObject.Instantiate(prefab);
+            graph.transform.SetParent(itemsParent, false);
+            GraphContainer c = graph.GetComponent<GraphContainer>();
             c.initGraph(null);
         }
     }
