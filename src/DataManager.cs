@@ -92,15 +92,15 @@ public class DataManager : MonoBehaviour
             meterTypes.Clear();
             foreach (var k in _listenList)
             {
-                int i = 0, qt = k.Value & 0x0f, flag = k.Value >> 4;
+                int i = 0, count = k.Value & 0x0f, flag = k.Value >> 4;
                 var dev = BluetoothManager.Instance.getDevice(k.Key);
-                while (qt > 0)
+                while (count > 0)
                 {
                     if ((flag & 1 << i++) > 0)
                     {
                         meterLabels.Add(dev.DisplayName);
                         meterTypes.Add((SensorType)(i - 1 > 0 ? i - 1 : dev.IsProbe ? (int)SensorType.Other : 0));
-                        --qt;
+                        --count;
                     }
                 }
             }
@@ -117,14 +117,14 @@ public class DataManager : MonoBehaviour
             int idx = 0;
             foreach (var k in _listenList)
             {
-                int i = 0, qt = k.Value & 0x0f, flag = k.Value >> 4;
+                int i = 0, count = k.Value & 0x0f, flag = k.Value >> 4;
                 var dev = BluetoothManager.Instance.getDevice(k.Key);
-                while (qt > 0)
+                while (count > 0)
                 {
                     if ((flag & 1 << i++) > 0)
                     {
                         latestData[idx++] = dev.getData((SensorType)(i - 1 > 0 ? i - 1 : dev.IsProbe ? (int)SensorType.Other : 0));
-                        --qt;
+                        --count;
                     }
                 }
             }
